@@ -36,8 +36,7 @@ namespace Bit.Common.Win.AutoUpdater
         public XmlNode FindNode(string xPath)
         {
             // Returns null when nothing matches, and callers must check for that.
-            XmlNode t = SelectSingleNode(xPath);
-            return t;
+            return SelectSingleNode(xPath);
         }
 
         /// <summary>
@@ -46,10 +45,9 @@ namespace Bit.Common.Win.AutoUpdater
         /// <param name="xPath">路径</param>
         public string GetNodeValue(string xPath)
         {
-            XmlNode t = SelectSingleNode(xPath);
             // Throws NullReferenceException when no node matches the path. Only the first match is
             // used.
-            return t.InnerText;
+            return SelectSingleNode(xPath).InnerText;
         }
 
         /// <summary>
@@ -59,8 +57,7 @@ namespace Bit.Common.Win.AutoUpdater
         public XmlNodeList GetNodeList(string xPath)
         {
             // Returns the child nodes of the first match only, and throws when nothing matches.
-            XmlNodeList t = SelectSingleNode(xPath).ChildNodes;
-            return t;
+            return SelectSingleNode(xPath).ChildNodes;
         }
     }
 }
